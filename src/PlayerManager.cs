@@ -80,7 +80,7 @@ public class PlayerManager : MonoBehaviour
     {
         int mysore = 0;
 
-        if (typeEnemy == EnemyController.TypeEnemy.Normal)
+        if (typeEnemy == EnemyController.TypeEnemy.Creep)
         {
             mysore = 100;
         }

@@ -153,7 +153,7 @@ public class SpawnManager : MonoBehaviour
             RestartGame();
 
         StartCoroutine(SpawnWaves());
-        CancelInvoke("SpawnWaves");
+        CancelInvoke("StartSpawn");
     }
 
     public void RestartGame()
