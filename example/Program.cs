@@ -12,7 +12,8 @@ while ((line = Console.ReadLine()) != null)
 {
     string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
     var keys = new List<KeyCode>();
-    bool valid = words.Length > 0 && float.TryParse(words[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds) && seconds >= 0;
+    float seconds = 0;
+    bool valid = words.Length > 0 && float.TryParse(words[0], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds) && seconds >= 0;
     for (int i = 1; valid && i < words.Length; i++)
     {
         valid = Enum.TryParse(words[i], out KeyCode key) && Enum.IsDefined(key);
@@ -25,7 +26,7 @@ while ((line = Console.ReadLine()) != null)
     }
 
     Engine.Hold(keys.ToArray());
-    for (int end = frames + (int)Math.Round(float.Parse(words[0], CultureInfo.InvariantCulture) * 60); frames < end;)
+    for (int end = frames + (int)Math.Round(seconds * 60); frames < end;)
     {
         Engine.RunFrame();
         if (++frames % 60 == 0)
