@@ -159,6 +159,7 @@ public class SpawnManager : MonoBehaviour
     public void RestartGame()
     {
         isPlaying = false;
+        StopAllCoroutines();
         Debug.Log("CMD Restart Game");
         ClearEnemyInGame();
         currentWave = 0;

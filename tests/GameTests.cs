@@ -239,7 +239,10 @@ public class GameTests
     [Fact]
     public void LastLifeLostShowsGameOverAndSpaceRestarts()
     {
-        GameScene scene = OneWave(0, Type.Creep, Type.Creep, Type.Creep);
+        // The wave is still spawning when the last life is lost: its Boss comes 200 s after its 8 Creeps.
+        SpawnManager.FormationManage wave = GameScene.Wave(0, Enumerable.Repeat(Type.Creep, 8).Append(Type.Boss).ToArray());
+        wave.EnemyManage[7].DelayNextSpawn = 200;
+        GameScene scene = new GameScene(new List<SpawnManager.FormationManage> { wave });
         Assert.True(RunUntil(() => scene.Score.text == "100", 30, KeyCode.Space));
         Assert.True(RunUntil(() => PlayerManager.Instance.Life == 0, 200, KeyCode.RightArrow));
         Assert.Null(Ship);
@@ -268,6 +271,7 @@ public class GameTests
         Assert.Equal(-4, Ship.transform.position.x, 3);
         Run(3.5f);
         Assert.Single(Enemies);
+        Assert.False(RunUntil(() => Enemies.Any(e => e.GetTypeEnemy() == Type.Boss), 170));
     }
 
     [Fact]

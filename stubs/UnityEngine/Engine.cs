@@ -118,7 +118,7 @@ namespace UnityEngine
             {
                 if (coroutine.Owner.Gone)
                     Coroutines.Remove(coroutine);
-                else
+                else if (Coroutines.Contains(coroutine))
                     coroutine.Step();
             }
             foreach (var destroy in Destroys.Where(d => d.due <= Clock + Epsilon).ToList())
