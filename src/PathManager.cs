@@ -22,22 +22,24 @@ public class PathManager : MonoBehaviour
 
         // GetComponentsInChildren includes this object at index 0, so the control points start at 1.
         Transform[] points = GetComponentsInChildren<Transform>();
+        List<Vector3> controlPoints = new List<Vector3>();
+        for (int i = 1; i < points.Length; i++)
+        {
+            controlPoints.Add(points[i].position);
+        }
+
         for (int i = 0; i <= pointCount; i++)
         {
-            BezierObjList.Add(BezierPoint(points, (float)i / pointCount));
+            BezierObjList.Add(BezierPoint(controlPoints, (float)i / pointCount));
         }
     }
 
     /// <summary>
     /// De Casteljau: each round blends neighbouring points by t, until one point is left.
     /// </summary>
-    Vector3 BezierPoint(Transform[] points, float t)
+    Vector3 BezierPoint(List<Vector3> controlPoints, float t)
     {
-        List<Vector3> blend = new List<Vector3>();
-        for (int i = 1; i < points.Length; i++)
-        {
-            blend.Add(points[i].position);
-        }
+        List<Vector3> blend = new List<Vector3>(controlPoints);
 
         for (int count = blend.Count - 1; count > 0; count--)
         {
