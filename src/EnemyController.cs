@@ -150,7 +150,7 @@ public class EnemyController : MonoBehaviour
                 if (grabPlayer)
                 {
                     playerTarget.transform.SetParent(null);
-                    playerTarget.GetComponent<PlayerBehaviour>().DestorySpaceShip();
+                    playerTarget.GetComponent<PlayerBehaviour>().DestroySpaceShip();
                     Destroy(gameObject);
                 }
                 else
@@ -487,9 +487,9 @@ public class EnemyController : MonoBehaviour
         
         bool dead = playerTarget.GetComponent<PlayerBehaviour>().IsDead();
         
-        float distanceSelfYPlayerTarget = Vector3.Distance(transform.position, playerTarget.position);
+        float distanceToPlayer = Vector3.Distance(transform.position, playerTarget.position);
 
-        if (distanceSelfYPlayerTarget < 10 && status == Status.attack && typeEnemy == TypeEnemy.Rocket)
+        if (distanceToPlayer < 10 && status == Status.attack && typeEnemy == TypeEnemy.Rocket)
         {
             
             float timer = 0;
@@ -502,7 +502,7 @@ public class EnemyController : MonoBehaviour
             }
             status = Status.onPathLeave;
         }
-        else if (distanceSelfYPlayerTarget < 3 && status == Status.attack && typeEnemy == TypeEnemy.Creep)
+        else if (distanceToPlayer < 3 && status == Status.attack && typeEnemy == TypeEnemy.Creep)
         {
             status = Status.onPathLeave;
         }
@@ -578,7 +578,7 @@ public class EnemyController : MonoBehaviour
             }
             else if (!grabPlayer && !other.gameObject.GetComponent<PlayerBehaviour>().IsDead())
             {
-                other.gameObject.GetComponent<PlayerBehaviour>().DestorySpaceShip();
+                other.gameObject.GetComponent<PlayerBehaviour>().DestroySpaceShip();
                 Destroy(gameObject);
             }
             

@@ -11,14 +11,14 @@ public class EnemyManager : MonoBehaviour
     
     private List<EnemyController> enemyData = new List<EnemyController>();
 
-    private int isCreepyATK;
-    private int isRocketATK;
-    private int isBossATK;
+    private int creepAttackers;
+    private int rocketAttackers;
+    private int bossAttackers;
 
     public bool CanAttack(EnemyController.TypeEnemy typeEnemy)
     {
         // E.g. 2 Creep plus 1 Rocket gives 3, so even a Boss gets false.
-        if (isCreepyATK + isRocketATK + isBossATK >= 3)
+        if (creepAttackers + rocketAttackers + bossAttackers >= 3)
         {
             return false;
         }
@@ -26,7 +26,7 @@ public class EnemyManager : MonoBehaviour
         {
             if (typeEnemy == EnemyController.TypeEnemy.Creep)
             {
-                if (isCreepyATK >= 2)
+                if (creepAttackers >= 2)
                 {
                     return false;
                 }
@@ -37,7 +37,7 @@ public class EnemyManager : MonoBehaviour
             }
             else if (typeEnemy == EnemyController.TypeEnemy.Rocket)
             {
-                if (isRocketATK >= 2)
+                if (rocketAttackers >= 2)
                 {
                     return false;
                 }
@@ -47,7 +47,7 @@ public class EnemyManager : MonoBehaviour
                 }
             }else if (typeEnemy == EnemyController.TypeEnemy.Boss)
             {
-                if (isBossATK >= 1)
+                if (bossAttackers >= 1)
                 {
                     return false;
                 }
@@ -79,75 +79,75 @@ public class EnemyManager : MonoBehaviour
     /// </summary>
     void CheckEnemy()
     {
-        GameObject[] findenemy = GameObject.FindGameObjectsWithTag("Enemy");
+        GameObject[] enemies = GameObject.FindGameObjectsWithTag("Enemy");
         
         
         enemyData.Clear();
         
         
         
-        for (int i = 0; i < findenemy.Length ; i++)
+        for (int i = 0; i < enemies.Length ; i++)
         {
-            EnemyController tempenemyController = findenemy[i].GetComponent<EnemyController>();
+            EnemyController enemyController = enemies[i].GetComponent<EnemyController>();
             
             
             
             // Only attack, onPathBeam and beam count as attacking. An enemy frees its slot once it
             // switches to a leave or get-player path.
-            if (tempenemyController.GetStatus() == EnemyController.Status.attack || tempenemyController.GetStatus() == EnemyController.Status.onPathBeam || tempenemyController.GetStatus() == EnemyController.Status.beam)
+            if (enemyController.GetStatus() == EnemyController.Status.attack || enemyController.GetStatus() == EnemyController.Status.onPathBeam || enemyController.GetStatus() == EnemyController.Status.beam)
             {
-                if (tempenemyController.GetTypeEnemy() == EnemyController.TypeEnemy.Creep)
+                if (enemyController.GetTypeEnemy() == EnemyController.TypeEnemy.Creep)
                 {
                     
                     for (int j = 0; j < enemyData.Count; j++)
                     {
-                        if (enemyData[j] == tempenemyController)
+                        if (enemyData[j] == enemyController)
                         {
                             return;
                         }
                     }
-                    enemyData.Add(tempenemyController);
-                    isCreepyATK++;
+                    enemyData.Add(enemyController);
+                    creepAttackers++;
                     
                 }
-                else if (tempenemyController.GetTypeEnemy() == EnemyController.TypeEnemy.Rocket)
+                else if (enemyController.GetTypeEnemy() == EnemyController.TypeEnemy.Rocket)
                 {
                     
                     for (int j = 0; j < enemyData.Count; j++)
                     {
-                        if (enemyData[j] == tempenemyController)
+                        if (enemyData[j] == enemyController)
                         {
                             return;
                         }
                     }
-                    enemyData.Add(tempenemyController);
-                    isRocketATK++;
+                    enemyData.Add(enemyController);
+                    rocketAttackers++;
                 }
-                else if(tempenemyController.GetTypeEnemy() == EnemyController.TypeEnemy.Boss)
+                else if(enemyController.GetTypeEnemy() == EnemyController.TypeEnemy.Boss)
                 {
                     
                     for (int j = 0; j < enemyData.Count; j++)
                     {
-                        if (enemyData[j] == tempenemyController)
+                        if (enemyData[j] == enemyController)
                         {
                             return;
                         }
                     }
-                    enemyData.Add(tempenemyController);
-                    isBossATK++;
+                    enemyData.Add(enemyController);
+                    bossAttackers++;
                 }
                 
             }
         }
 
-        if (isCreepyATK+isRocketATK+isBossATK == enemyData.Count)
+        if (creepAttackers+rocketAttackers+bossAttackers == enemyData.Count)
         {
             return;
         }
         
-        isCreepyATK = 0;
-        isRocketATK = 0;
-        isBossATK = 0;
+        creepAttackers = 0;
+        rocketAttackers = 0;
+        bossAttackers = 0;
         
         for (int i = 0; i < enemyData.Count; i++)
         {
@@ -161,14 +161,14 @@ public class EnemyManager : MonoBehaviour
             {
                 if (enemyData[i].GetTypeEnemy() == EnemyController.TypeEnemy.Creep)
                 {
-                    isCreepyATK++;
+                    creepAttackers++;
                 }else if (enemyData[i].GetTypeEnemy() == EnemyController.TypeEnemy.Rocket)
                 {
-                    isRocketATK++;
+                    rocketAttackers++;
                 }
                 else if (enemyData[i].GetTypeEnemy() == EnemyController.TypeEnemy.Boss)
                 {
-                    isBossATK++;
+                    bossAttackers++;
                 }
             }
             

@@ -68,24 +68,23 @@ public class FormationManager : MonoBehaviour
     {
         formationCreep.Clear();
         
-        // This local array hides Component.transform inside this method.
-        Transform[] transform = GetComponentsInChildren<Transform>();
-        for (int i = 0 ; i < transform.Length ; i++)
+        Transform[] children = GetComponentsInChildren<Transform>();
+        for (int i = 0 ; i < children.Length ; i++)
         {
             if (i > 0 && i <= creepBlock)
             {
-                formationCreep.Add(new BoxFormationData{Position = transform[i].transform, EnemyOnPoint = null});
-                transform[i].name = i.ToString();
+                formationCreep.Add(new BoxFormationData{Position = children[i], EnemyOnPoint = null});
+                children[i].name = i.ToString();
             }
             else if (i > creepBlock && i <= creepBlock+rocketBlock)
             {
-                formationRocket.Add(new BoxFormationData{Position = transform[i].transform, EnemyOnPoint = null});
-                transform[i].name = i.ToString();
+                formationRocket.Add(new BoxFormationData{Position = children[i], EnemyOnPoint = null});
+                children[i].name = i.ToString();
             }
             else if (i > creepBlock+rocketBlock && i <= creepBlock+rocketBlock+bossBlock)
             {
-                formationBoss.Add(new BoxFormationData{Position = transform[i].transform, EnemyOnPoint = null});
-                transform[i].name = i.ToString();
+                formationBoss.Add(new BoxFormationData{Position = children[i], EnemyOnPoint = null});
+                children[i].name = i.ToString();
             }
         }
         

@@ -61,9 +61,9 @@ public class PlayerBehaviour : MonoBehaviour
 
     private void ClampMovement()
     {
-        var playerVect = Mathf.Clamp(transform.position.x, -maxMove, maxMove);
+        var clampedX = Mathf.Clamp(transform.position.x, -maxMove, maxMove);
 
-        transform.position = new Vector3(playerVect,
+        transform.position = new Vector3(clampedX,
             transform.position.y,
             transform.position.z);
     }
@@ -80,7 +80,7 @@ public class PlayerBehaviour : MonoBehaviour
     }
 
     //==================DEATH
-    public void DestorySpaceShip()
+    public void DestroySpaceShip()
     {
         EffectManager.Instance.InstantEffect(EffectManager.EffectType.PlayerExplode, transform, 3, false);
         Destroy(PlayerManager.Instance.LifeBar[PlayerManager.Instance.Life - 1]);

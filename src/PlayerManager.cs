@@ -52,7 +52,7 @@ public class PlayerManager : MonoBehaviour
     private void ClearData()
     {
         score = 0;
-        UpDateText();
+        UpdateText();
 
     }
 
@@ -78,29 +78,29 @@ public class PlayerManager : MonoBehaviour
     //===================SCORE
     public void AddScore(EnemyController.TypeEnemy typeEnemy)
     {
-        int mysore = 0;
+        int points = 0;
 
         if (typeEnemy == EnemyController.TypeEnemy.Creep)
         {
-            mysore = 100;
+            points = 100;
         }
         else if (typeEnemy == EnemyController.TypeEnemy.Rocket)
         {
-            mysore = 200;
+            points = 200;
         }
         else if (typeEnemy == EnemyController.TypeEnemy.Boss)
         {
-            mysore = 300;
+            points = 300;
         }
 
-        score += mysore;
+        score += points;
         if (score > highScore)
             highScore = score;
 
-        UpDateText();
+        UpdateText();
     }
 
-    private void UpDateText()
+    private void UpdateText()
     {
         textScore.text = score.ToString();
         textHighScore.text = highScore.ToString();

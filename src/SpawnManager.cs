@@ -12,7 +12,7 @@ public class SpawnManager : MonoBehaviour
     [SerializeField]
     private List<FormationManage> waveLists = new List<FormationManage>();
 
-    private List<PathManager> pathSelect = new List<PathManager>();
+    private List<PathManager> paths = new List<PathManager>();
     private List<EnemyController> enemyList = new List<EnemyController>();
 
     private int currentWave;
@@ -21,7 +21,7 @@ public class SpawnManager : MonoBehaviour
 
     private float nextWaveDelay = 5;
 
-    private PlayerBehaviour playerTrans;
+    private PlayerBehaviour player;
 
     private bool isPlaying;
 
@@ -49,7 +49,7 @@ public class SpawnManager : MonoBehaviour
         FindPlayer();
         CountEnemy();
 
-        if (enemySpawn == 0 && isPlaying && !playerTrans.IsDead())
+        if (enemySpawn == 0 && isPlaying && !player.IsDead())
         {
             isPlaying = false;
             currentWave++;
@@ -59,7 +59,7 @@ public class SpawnManager : MonoBehaviour
 
     private void FindPlayer()
     {
-        if (playerTrans != null)
+        if (player != null)
             return;
 
         GameObject find = GameObject.FindWithTag("Player");
@@ -67,7 +67,7 @@ public class SpawnManager : MonoBehaviour
         if (find == null)
             return;
 
-        playerTrans = find.GetComponent<PlayerBehaviour>();
+        player = find.GetComponent<PlayerBehaviour>();
     }
 
     //============ L I S T
@@ -77,7 +77,7 @@ public class SpawnManager : MonoBehaviour
 
         foreach (var item in list)
         {
-            pathSelect.Add(item.GetComponent<PathManager>());
+            paths.Add(item.GetComponent<PathManager>());
         }
     }
 
@@ -125,7 +125,7 @@ public class SpawnManager : MonoBehaviour
                 instant.name = i.ToString();
 
                 EnemyController script = instant.GetComponent<EnemyController>();
-                script.SetData(pathSelect[pathselect], delayattack + Random.Range(0.25f,5), freezeAtk);
+                script.SetData(paths[pathselect], delayattack + Random.Range(0.25f,5), freezeAtk);
                 instant.transform.SetParent(null);
 
                 break;
@@ -146,7 +146,7 @@ public class SpawnManager : MonoBehaviour
 
     private void StartSpawn()
     {
-        if (playerTrans == null || playerTrans.IsDead())
+        if (player == null || player.IsDead())
             return;
 
         if (currentWave >= waveLists.Count)
@@ -171,9 +171,9 @@ public class SpawnManager : MonoBehaviour
         enemySpawn--;
     }
 
-    public void SetPlayerBehav(PlayerBehaviour playertrans)
+    public void SetPlayerBehav(PlayerBehaviour playerBehaviour)
     {
-        playerTrans = playertrans;
+        player = playerBehaviour;
     }
 
     [System.Serializable]
