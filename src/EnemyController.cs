@@ -149,7 +149,7 @@ public class EnemyController : MonoBehaviour
                 // The player is unparented first, because WhenCanGrap parented it to a grab point.
                 if (grabPlayer)
                 {
-                    playerTarget.transform.SetParent(null);
+                    playerTarget.SetParent(null);
                     playerTarget.GetComponent<PlayerBehaviour>().DestroySpaceShip();
                     Destroy(gameObject);
                 }
@@ -176,14 +176,14 @@ public class EnemyController : MonoBehaviour
         {
             if (!nextPosiPlayerGrap) //if false
             {
-                if (Vector3.Distance(playerTarget.transform.position, playerHereWhenGrap1.transform.position) < 0.02)
+                if (Vector3.Distance(playerTarget.position, playerHereWhenGrap1.position) < 0.02)
                 {
-                    playerTarget.transform.SetParent(playerHereWhenGrap1);
+                    playerTarget.SetParent(playerHereWhenGrap1);
                     nextPosiPlayerGrap = true;
                 }
                 else
                 {
-                    playerTarget.transform.position = Vector3.Slerp(playerTarget.transform.position, playerHereWhenGrap1.position, 2 * Time.deltaTime);
+                    playerTarget.position = Vector3.Slerp(playerTarget.position, playerHereWhenGrap1.position, 2 * Time.deltaTime);
                 }
                     
                     
@@ -191,15 +191,15 @@ public class EnemyController : MonoBehaviour
             }
             else if (nextPosiPlayerGrap) //nextPosiPlayerGrap == true
             {
-                if (Vector3.Distance(playerTarget.transform.position, playerHereWhenGrap2.transform.position) < 0.01f)
+                if (Vector3.Distance(playerTarget.position, playerHereWhenGrap2.position) < 0.01f)
                 {
-                    playerTarget.transform.SetParent(playerHereWhenGrap2);
+                    playerTarget.SetParent(playerHereWhenGrap2);
                     
                 }
                 else
                 {
-                    playerTarget.transform.position = Vector3.MoveTowards(playerTarget.transform.position, playerHereWhenGrap2.transform.position, 2 * Time.deltaTime);
-                    playerTarget.transform.rotation = Quaternion.Slerp(playerTarget.transform.rotation, playerHereWhenGrap2.transform.rotation, 4 * Time.deltaTime);
+                    playerTarget.position = Vector3.MoveTowards(playerTarget.position, playerHereWhenGrap2.position, 2 * Time.deltaTime);
+                    playerTarget.rotation = Quaternion.Slerp(playerTarget.rotation, playerHereWhenGrap2.rotation, 4 * Time.deltaTime);
                 }
                 
                 
@@ -276,7 +276,7 @@ public class EnemyController : MonoBehaviour
 
     void ShootEnemyBullet()
     {  
-        GameObject bullet = Instantiate(bulletEnemy, transSpawn.transform.position, transSpawn.transform.rotation);
+        GameObject bullet = Instantiate(bulletEnemy, transSpawn.position, transSpawn.rotation);
         // Enemy bullets last 3.5 s.
         Destroy(bullet, 3.5f);
     }
@@ -353,12 +353,10 @@ public class EnemyController : MonoBehaviour
 
         if (currentWayID >= beamPathATK.BezierObjList.Count)
         {
-            int id = FormationManager.Instance.GetFormationID(gameObject, typeEnemy);
-            
-            formationID = id;
+            formationID = FormationManager.Instance.GetFormationID(gameObject, typeEnemy);
             // Rotation is zeroed so the beam, instantiated under this transform, takes an
             // unrotated pose.
-            transform.eulerAngles = new Vector3(0,0,0);
+            transform.eulerAngles = Vector3.zero;
             
             
             status = Status.beam;
@@ -381,10 +379,8 @@ public class EnemyController : MonoBehaviour
 
         if (currentWayID >= leavePath.BezierObjList.Count)
         {
-            int id = FormationManager.Instance.GetFormationID(gameObject, typeEnemy);
-            
-            formationID = id;
-            transform.eulerAngles = new Vector3(0,0,0);
+            formationID = FormationManager.Instance.GetFormationID(gameObject, typeEnemy);
+            transform.eulerAngles = Vector3.zero;
             
             
             status = Status.destroy;
@@ -408,10 +404,8 @@ public class EnemyController : MonoBehaviour
 
         if (currentWayID >= getPlayerPath.BezierObjList.Count)
         {
-            int id = FormationManager.Instance.GetFormationID(gameObject, typeEnemy);
-            
-            formationID = id;
-            transform.eulerAngles = new Vector3(0,0,0);
+            formationID = FormationManager.Instance.GetFormationID(gameObject, typeEnemy);
+            transform.eulerAngles = Vector3.zero;
             
             
             status = Status.destroy;
@@ -421,8 +415,8 @@ public class EnemyController : MonoBehaviour
     }
     /// <summary>
     /// The slot transform moves each frame, so the target is re-read every frame. Within 0.1 the
-    /// enemy is parented to the slot and turned toward identity. It goes idle only once its euler
-    /// angles are exactly zero.
+    /// enemy is parented to the slot and turned toward identity. It goes idle once its euler angles
+    /// are zero.
     /// </summary>
     void GoFormation()
     {
@@ -433,9 +427,9 @@ public class EnemyController : MonoBehaviour
 
         if (distance <= 0.1f)
         {
-            gameObject.transform.SetParent(pos);
+            transform.SetParent(pos);
             
-            if (transform.eulerAngles != new Vector3(0,0,0))
+            if (transform.eulerAngles != Vector3.zero)
             {
                 transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.identity, 12 * Time.deltaTime);
             }

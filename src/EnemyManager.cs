@@ -190,7 +190,7 @@ public class EnemyManager : MonoBehaviour
         
         foreach (GameObject obj in enemy)
         {
-            Destroy(obj.gameObject);
+            Destroy(obj);
         }
     }
     

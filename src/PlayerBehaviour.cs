@@ -84,7 +84,7 @@ public class PlayerBehaviour : MonoBehaviour
     {
         EffectManager.Instance.InstantEffect(EffectManager.EffectType.PlayerExplode, transform, 3, false);
         Destroy(PlayerManager.Instance.LifeBar[PlayerManager.Instance.Life - 1]);
-        Destroy(modelPlayer.gameObject);
+        Destroy(modelPlayer);
         waitToRespawn = true;
 
         PlayerManager.Instance.Life--;
@@ -114,8 +114,7 @@ public class PlayerBehaviour : MonoBehaviour
 
         transform.position = new Vector3(0, 0, -6.5f);
         transform.rotation = Quaternion.identity;
-        GameObject model = Instantiate(modelPref, transform);
-        modelPlayer = model;
+        modelPlayer = Instantiate(modelPref, transform);
         GetComponent<BoxCollider>().enabled = true;
 
         waitToRespawn = false;

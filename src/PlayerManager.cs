@@ -132,7 +132,7 @@ public class PlayerManager : MonoBehaviour
     {
         Life = 3;
 
-        Destroy(instant.gameObject);
+        Destroy(instant);
 
         RespawnPlayer();
 

@@ -13,6 +13,6 @@ public class SkySpawner : MonoBehaviour
 
     void GenerateRoad()
     {
-        GameObject road = Instantiate(roadPrefab, roadMainPosition);
+        Instantiate(roadPrefab, roadMainPosition);
     }
 }
